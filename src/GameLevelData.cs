@@ -25,6 +25,7 @@ public class GameLevelData
         // The enemy data must load first, because the next lines index gameLevelEnemyDataItems by
         // AchieveLevel. An AchieveLevel past the end of the array throws here.
         loadGameLevelEnemyDataFormFile();
+        CurrentChapterLevel = UserDataManager.Share.GamePlay.AchieveLevel;
         // The JSON holds numbers as strings, so int.Parse throws on an empty or non-numeric field.
         BoosCoin = int.Parse(gameLevelEnemyDataItems[UserDataManager.Share.GamePlay.AchieveLevel].EnemyGold);
         loadWeaponUIDataFormFile();
@@ -102,9 +103,9 @@ public class GameLevelData
     {
         get
         {
-            // The instance is created lazily on first access with no locking. This assumes access
-            // from Unity's main thread only.
-            if (share == null)
+            // The instance is created lazily on first access with no locking, and again for a new
+            // level. This assumes access from Unity's main thread only.
+            if (share == null || share.CurrentChapterLevel != UserDataManager.Share.GamePlay.AchieveLevel)
             {
                 share = new GameLevelData();
             }
