@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Polymer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -64,9 +65,10 @@ public static class Play
                 Click(ui.transform, "Top/Coin35");
                 break;
             case "pause":
-                // In the background the app gets no frames.
-                Host.Broadcast("OnApplicationPause", true);
+                // The app loses focus, draws one more frame, then gets none in the background.
                 Host.Broadcast("OnApplicationFocus", false);
+                Host.Frame();
+                Host.Broadcast("OnApplicationPause", true);
                 return;
             case "resume":
                 Host.Broadcast("OnApplicationPause", false);
@@ -103,12 +105,13 @@ public static class Play
         UIScript ui = UIScript.GetInstance();
         string panels = (ui.MainUI.activeSelf ? " main" : "") + (ui.ReliveUI.activeSelf ? " revive" : "") + (ui.RestartUI.activeSelf ? " restart" : "");
         return sc.State + " | floor " + sc.CurrentFloor + " | score " + ui.PointText.text + " | coins " + ui.CoinText.text + " | " + ui.LevelText.text
-            + " | " + ui.MainViewBestText.text + " | boss " + ui.BoosBloodText.text + " | panels:" + (panels == "" ? " none" : panels);
+            + " | " + ui.MainViewBestText.text + " | boss " + ui.BoosBloodText.text + " | panels:" + (panels == "" ? " none" : panels)
+            + " | banner " + (UPSDK.BannerShown ? "on" : "off") + " | ads shown: " + string.Join(" ", UPSDK.Shown) + " " + string.Join(" ", DalnobexAdsMain.instance.Shown);
     }
 
     // The tap throws the knife; once it has left the hand, it touches the enemy's head or body with its blade or
     // handle, or for a miss the floor above.
-    static void Throw(string action)
+    public static void Throw(string action)
     {
         if (!Ready())
         {
@@ -144,7 +147,7 @@ public static class Play
     }
 
     // Runs frames until done (capped), playing the physics engine for enemy knives that reach the player.
-    static void Settle(Func<bool> done, float cap = 20f)
+    public static void Settle(Func<bool> done, float cap = 20f)
     {
         for (float t = 0; t < cap; t += 1f / 60f)
         {
