@@ -160,7 +160,7 @@ public class AdTests
         Assert.Empty(Host.Errors);
     }
 
-    // The app loses focus for a frame (an ad on top), goes to the background and comes back.
+    // The app goes to the background and comes back.
     static void Away()
     {
         Play.Do("pause");
