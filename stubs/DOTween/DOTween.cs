@@ -148,14 +148,6 @@ namespace DG.Tweening
             return s;
         }
 
-        public static void KillAll()
-        {
-            foreach (Tween t in tweens.ToArray())
-            {
-                t.Kill();
-            }
-        }
-
         internal static void Tick(float dt)
         {
             // Tweens made during this tick start on the next one, in creation order.

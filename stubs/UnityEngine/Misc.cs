@@ -22,11 +22,6 @@ namespace UnityEngine
             Write(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write(message);
-        }
-
         public static void LogError(object message)
         {
             Write(message);
@@ -213,11 +208,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool v) && v;
         }
 
         public void Play(string stateName)
