@@ -191,7 +191,7 @@ public static class Play
         return t ? t.parent.GetComponent<PlayerScript>() : null;
     }
 
-    static EnemyScript Enemy()
+    public static EnemyScript Enemy()
     {
         foreach (EnemyScript e in CanvasBoard.GetInstance().gameObject.GetComponentsInChildren<EnemyScript>())
         {

@@ -1,4 +1,3 @@
-using System;
 using Polymer;
 using UnityEngine;
 using Xunit;
@@ -8,19 +7,6 @@ public class FightTests
     static SceneControl Scene { get { return TestGame.Scene; } }
 
     static UIScript UI { get { return TestGame.UI; } }
-
-    static EnemyScript Standing()
-    {
-        return Array.Find(CanvasBoard.GetInstance().gameObject.GetComponentsInChildren<EnemyScript>(), e => e.state == EnemyScript.EnemyState.Stand);
-    }
-
-    static void Do(params string[] actions)
-    {
-        foreach (string a in actions)
-        {
-            Play.Do(a);
-        }
-    }
 
     // Runs frames doing nothing, letting an enemy knife that reaches the player touch it.
     static void Idle(float seconds)
@@ -32,7 +18,7 @@ public class FightTests
     public void TapThrowsKnifeAfterThrowAnimation()
     {
         TestGame.Launch();
-        Do("start");
+        TestGame.Do("start");
         GameObject knife = PlayerScript.GetInstance().Knife;
         int flew = 0;
         knife.GetComponent<KnifeScript>().KnifeReadyFlyEvent.AddListener(() => flew++);
@@ -50,9 +36,9 @@ public class FightTests
     public void BladeOnHeadKillsWithComboScoreCoinProgressAndClimb()
     {
         TestGame.Launch(d => d.AchieveLevel = 3);
-        Do("start", "head");
-        EnemyScript enemy = Standing();
-        Do("head");
+        TestGame.Do("start", "head");
+        EnemyScript enemy = Play.Enemy();
+        TestGame.Do("head");
         Host.Run(2f);
         Assert.Equal(EnemyScript.EnemyState.Dead, enemy.state);
         Assert.Equal("HEADSHOT X2", UI.HeadShotAnimateText.text);
@@ -67,12 +53,12 @@ public class FightTests
     public void BladeOnBodyKillsForLevelPointsNoCoinAndResetsCombo()
     {
         TestGame.Launch(d => d.AchieveLevel = 3);
-        Do("start", "head", "body");
+        TestGame.Do("start", "head", "body");
         Host.Run(2f);
         Assert.Equal("9", UI.PointText.text);
         Assert.Equal(1, TestGame.Data.Coin);
         Assert.Equal(3, Scene.CurrentFloor);
-        Do("head");
+        TestGame.Do("head");
         Assert.NotEqual("HEADSHOT X2", UI.HeadShotAnimateText.text);
         Assert.Empty(Host.Errors);
     }
@@ -83,9 +69,9 @@ public class FightTests
         foreach (string action in new[] { "handle", "miss" })
         {
             TestGame.Launch(d => { d.isWin = true; d.point = 7; });
-            Do("start");
-            EnemyScript enemy = Standing();
-            Do(action);
+            TestGame.Do("start");
+            EnemyScript enemy = Play.Enemy();
+            TestGame.Do(action);
             Assert.Equal(enemy.transform, enemy.GetHandKnifeScript().transform.parent);
             Assert.True(Scene.PlayerIsDead);
             Assert.True(UI.RestartUI.activeSelf);
@@ -100,13 +86,13 @@ public class FightTests
     public void DeathPastAThirdOffersReviveOncePerRun()
     {
         TestGame.Launch();
-        Do("start", "head", "miss");
+        TestGame.Do("start", "head", "miss");
         Assert.True(UI.ReliveUI.activeSelf);
         Assert.False(UI.RestartUI.activeSelf);
-        Do("continue");
+        TestGame.Do("continue");
         Assert.False(Scene.PlayerIsDead);
         Assert.Equal(SceneControl.GameState.Playing, Scene.State);
-        Do("miss");
+        TestGame.Do("miss");
         Assert.True(Scene.PlayerIsDead);
         Assert.False(UI.ReliveUI.activeSelf);
         Assert.True(UI.RestartUI.activeSelf);
@@ -120,7 +106,7 @@ public class FightTests
         foreach (string action in new[] { "giveup", "wait" })
         {
             TestGame.Launch();
-            Do("start", "head", "miss", action);
+            TestGame.Do("start", "head", "miss", action);
             Assert.False(UI.ReliveUI.activeSelf);
             Assert.True(UI.RestartUI.activeSelf);
             Assert.True(Scene.PlayerIsDead);
@@ -132,9 +118,9 @@ public class FightTests
     public void ReviveAdClosedEarlyOpensRestartWithoutRevive()
     {
         TestGame.Launch();
-        Do("start", "head", "miss");
+        TestGame.Do("start", "head", "miss");
         UPSDK.CloseNextRewardEarly = true;
-        Do("continue");
+        TestGame.Do("continue");
         Assert.True(UI.RestartUI.activeSelf);
         Assert.True(Scene.PlayerIsDead);
         Assert.Empty(Host.Errors);
@@ -146,7 +132,7 @@ public class FightTests
         foreach (int level in new[] { 5, 6 })
         {
             TestGame.Launch(d => d.AchieveLevel = level);
-            Do("start");
+            TestGame.Do("start");
             Idle(4f);
             Assert.False(Scene.PlayerIsDead);
             Idle(4f);
@@ -161,19 +147,19 @@ public class FightTests
     public void RestartReloadsSceneAndScoreCarriesOnlyAfterWin()
     {
         TestGame.Launch(d => d.point = 7);
-        Do("start", "head", "head", "body", "head");
+        TestGame.Do("start", "head", "head", "body", "head");
         Assert.True(TestGame.Data.isWin);
         Assert.Equal(15, TestGame.Data.point);
-        Do("start", "head");
+        TestGame.Do("start", "head");
         Assert.Equal("19", UI.PointText.text);
-        Do("handle", "giveup");
+        TestGame.Do("handle", "giveup");
         Assert.Equal(0, TestGame.Data.point);
         SceneControl old = Scene;
-        Do("restart");
+        TestGame.Do("restart");
         Assert.NotEqual(old, Scene);
         Assert.True(UI.MainUI.activeSelf);
         Assert.Equal(0, Scene.CurrentFloor);
-        Do("start", "head");
+        TestGame.Do("start", "head");
         Assert.Equal("4", UI.PointText.text);
         Assert.Empty(Host.Errors);
     }
@@ -182,7 +168,7 @@ public class FightTests
     public void BossTakesDoubleOnHeadSingleOnBodyAndHeadKillOpensDoorToNextLevel()
     {
         TestGame.Launch(d => d.AchieveLevel = 3);
-        Do("start", "head", "body", "body", "body", "body");
+        TestGame.Do("start", "head", "body", "body", "body", "body");
         Assert.Equal("8", UI.BoosBloodText.text);
         Assert.Equal(2 / 3f, UI.BoosBloodVolumeSlider.value, 3);
         SceneControl old = Scene;
@@ -208,9 +194,9 @@ public class FightTests
     public void BossBodyKillPaysPlainBossCoin()
     {
         TestGame.Launch();
-        Do("start", "body", "body", "body", "body");
+        TestGame.Do("start", "body", "body", "body", "body");
         Assert.Equal("4", UI.BoosBloodText.text);
-        Do("body");
+        TestGame.Do("body");
         Assert.Equal(2, TestGame.Data.AchieveLevel);
         Assert.Equal(5, TestGame.Data.Coin);
         Assert.Empty(Host.Errors);

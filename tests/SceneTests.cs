@@ -6,14 +6,6 @@ using Xunit;
 
 public class SceneTests
 {
-    static void Do(params string[] actions)
-    {
-        foreach (string a in actions)
-        {
-            Play.Do(a);
-        }
-    }
-
     [Fact]
     public void LaunchShowsTheSavedLevelBestAndCoinsAndFadesTheTapPrompt()
     {
@@ -47,17 +39,17 @@ public class SceneTests
     {
         TestGame.Launch();
         UIScript ui = TestGame.UI;
-        Do("start", "head", "head", "body");
+        TestGame.Do("start", "head", "head", "body");
         Assert.Equal("5", ui.PointText.text);
         Assert.Equal(SceneControl.ChallengeModel.Boos, TestGame.Scene.challengeModel);
-        Do("body");
+        TestGame.Do("body");
         Assert.Equal("4", ui.BoosBloodText.text);
-        Do("head");
+        TestGame.Do("head");
         Assert.True(TestGame.Data.isWin);
         Assert.Equal(15, TestGame.Data.point);
         Assert.Equal("LEVEL 2", TestGame.UI.LevelText.text);
         Assert.Equal(SceneControl.GameState.GameWaitStart, TestGame.Scene.State);
-        Do("start", "body");
+        TestGame.Do("start", "body");
         Assert.Equal("17", TestGame.UI.PointText.text);
         Assert.Empty(Host.Errors);
     }
@@ -81,7 +73,7 @@ public class SceneTests
             g.point = 50;
             g.BestScore = 1;
         });
-        Do("start", "head");
+        TestGame.Do("start", "head");
         Assert.Equal("2", TestGame.UI.PointText.text);
         Assert.Equal(2, TestGame.Data.BestScore);
         Assert.Equal(50, TestGame.Data.point);

@@ -17,6 +17,14 @@ static class TestGame
 
     public static GamePlayData Data { get { return UserDataManager.Share.GamePlay; } }
 
+    public static void Do(params string[] actions)
+    {
+        foreach (string a in actions)
+        {
+            Play.Do(a);
+        }
+    }
+
     public static void Launch(Action<GamePlayData> setup = null)
     {
         Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
