@@ -53,7 +53,9 @@ public static class Play
                 Click(ui.ReliveUI.transform, action == "continue" ? "Continue" : "GiveUp");
                 break;
             case "wait":
-                done = () => !UIScript.GetInstance().ReliveUI.activeSelf && Waiting();
+                // No tap for six seconds: time for a standing enemy's throw (4.45 s, then its swing) and
+                // for the revive count (5 s).
+                Settle(() => false, 6f);
                 break;
             case "restart":
                 Click(ui.RestartUI.transform, "Restart");

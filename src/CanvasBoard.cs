@@ -12,14 +12,15 @@ public class CanvasBoard : MonoBehaviour
 
     GameObject[] floors;
     int[] stepCounts;
-    // floorPosList[f] is the climb onto floor f, of stepCounts[f] steps: [0] foot (on floor f - 1, or the start ground), [1] top, [2] landing on floor f.
+    // floorPosList[f] is the climb onto floor f, of stepCounts[f] steps: [0] foot (on floor f - 1,
+    // or the start ground), [1] top, [2] landing on floor f.
     List<List<Vector3>> floorPosList = new List<List<Vector3>>();
 
     public void Create(int level, int floorsCount, string skinName)
     {
         stepCounts = GameLevelData.Share.GetFloorStepCounts(level);
         int[] intervels = GameLevelData.Share.GetFloorIntervels(level);
-        Sprite sprite = Resources.Load("Textures/Floor/" + skinName, typeof(Sprite)) as Sprite;
+        Sprite sprite = Resources.Load(GameNumericalValue.FloorSkinResLoadPath + skinName, typeof(Sprite)) as Sprite;
         floors = new GameObject[floorsCount];
         float mid = designWidth / 2f;
         float y = FullFloorStartY;
@@ -114,6 +115,8 @@ public class CanvasBoard : MonoBehaviour
         if (!instance)
         {
             instance = FindObjectOfType(typeof(CanvasBoard)) as CanvasBoard;
+            if (!instance)
+                Debug.Log("场景需要一个可以被使用的对象");
         }
         return instance;
     }

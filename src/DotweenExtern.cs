@@ -6,11 +6,16 @@ using UnityEngine;
 /// </summary>
 public static class DotweenExtern
 {
+    public static Sequence DOJumpAnchorPos_Extern(RectTransform target, Vector2 endValue, float jumpPower, int numJumps, float duration)
+    {
+        return DOJumpAnchorPos_Extern(target, endValue, jumpPower, numJumps, duration, null);
+    }
+
     /// <summary>
     /// Jumps to endValue in numJumps equal hops over the duration, calling onEachJump as each hop
     /// starts. The start is read when the returned sequence starts, so it can follow other steps.
     /// </summary>
-    public static Sequence DOJumpAnchorPos_Extern(RectTransform target, Vector2 endValue, float jumpPower, int numJumps, float duration, TweenCallback onEachJump = null)
+    public static Sequence DOJumpAnchorPos_Extern(RectTransform target, Vector2 endValue, float jumpPower, int numJumps, float duration, TweenCallback onEachJump)
     {
         Sequence sequence = DOTween.Sequence();
         Vector2 start = new Vector2();

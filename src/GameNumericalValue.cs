@@ -10,6 +10,7 @@ public class GameNumericalValue
     public static string KnifePrefabResLoadPath = "Prefabs/Knife/";
     public static string KnifePlayerSkinResLoadPath = "Textures/Knife/";
     public static string BoosIconResLoadPath = "Textures/BoosIcon/";
+    public static string FloorSkinResLoadPath = "Textures/Floor/";
 
     // 挥刀半径（设计单位）
     public static Dictionary<string, float> PlayerLineLength = new Dictionary<string, float>
@@ -20,7 +21,7 @@ public class GameNumericalValue
         { "4(Clone)", 400f }
     };
 
-    // 挥刀一次的时间（秒）
+    // 瞄准线扫过一程（0 到最大角度，或返回）的时间（秒），PlayerScript.pointerAnimation 使用
     public static Dictionary<string, float> PlayerLineSpeed = new Dictionary<string, float>
     {
         { "1(Clone)", 1.6f },

@@ -54,6 +54,8 @@ public class ReliveUIScript : MonoBehaviour
         if (!instance)
         {
             instance = FindObjectOfType(typeof(ReliveUIScript)) as ReliveUIScript;
+            if (!instance)
+                Debug.Log("场景需要一个可以被使用的对象");
         }
         return instance;
     }

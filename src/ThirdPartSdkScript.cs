@@ -3,11 +3,11 @@ using Polymer;
 
 public class ThirdPartSdkScript
 {
-    const string ReliveAdPlacement = "reward_relive";
-    const string GoldAdPlacement = "reward_gold";
-    const string Gold35AdPlacement = "reward_gold35";
-    const string InsertAdPlacement = "interstitial";
-    const string LeaderboardId = "best_score";
+    public static string ReliveAdPlacement = "reward_relive";
+    public static string GoldAdPlacement = "reward_gold";
+    public static string Gold35AdPlacement = "reward_gold35";
+    public static string InsertAdPlacement = "interstitial";
+    public static string LeaderboardId = "best_score";
 
     static ThirdPartSdkScript instance;
     bool isInit;
