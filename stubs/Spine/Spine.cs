@@ -38,13 +38,11 @@ namespace Spine
         public object RendererObject;
         public float Width, Height, X, y, Rotation, ScaleX = 1, ScaleY = 1;
         public float[] offset = new float[8];
-        public float[] UVs;
         public string Path;
 
         public float Y
         {
             get { return y; }
-            set { y = value; }
         }
 
         public RegionAttachment(string name) : base(name)
@@ -53,7 +51,6 @@ namespace Spine
 
         public void SetUVs(float u, float v, float u2, float v2, bool rotate)
         {
-            UVs = new[] { u, v, u2, v2 };
         }
     }
 

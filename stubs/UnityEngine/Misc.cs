@@ -31,8 +31,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None,
-        M,
-        Mouse0
+        M
     }
 
     public static class Input
@@ -193,8 +192,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public List<string> Triggers = new List<string>();
-        public string CurrentState;
-        Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         public void SetTrigger(string name)
         {
@@ -207,22 +204,17 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
         }
 
         public void Play(string stateName)
         {
-            CurrentState = stateName;
         }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
-
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
@@ -254,9 +246,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Behaviour
     {
-        public Sprite sprite;
         public Color color = Color.white;
-        public int sortingOrder;
     }
 
     public class Shader : Object
@@ -269,12 +259,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         public Texture2D mainTexture;
 
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
     }
 

@@ -6,11 +6,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints2D
     {
-        None = 0,
-        FreezePositionX = 1,
-        FreezePositionY = 2,
-        FreezeRotation = 4,
-        FreezePosition = 3,
         FreezeAll = 7
     }
 
@@ -19,7 +14,6 @@ namespace UnityEngine
         public bool isKinematic;
         public float gravityScale = 1f;
         public Vector2 velocity;
-        public float angularVelocity;
         public float mass = 1f;
         public Vector2 centerOfMass;
         public RigidbodyConstraints2D constraints;
@@ -31,7 +25,6 @@ namespace UnityEngine
 
         public void AddTorque(float torque)
         {
-            angularVelocity += torque / mass;
         }
     }
 
@@ -68,7 +61,6 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Collider2D otherCollider;
-        public GameObject gameObject;
     }
 
     public static class Physics2D
@@ -88,7 +80,7 @@ namespace UnityEngine
         static void Send(Collider2D self, Collider2D other, bool trigger)
         {
             string method = trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D";
-            object arg = trigger ? other : new Collision2D { collider = other, otherCollider = self, gameObject = other.go };
+            object arg = trigger ? other : new Collision2D { collider = other, otherCollider = self };
             Rigidbody2D body = self.attachedRigidbody;
             self.go.SendMessage(method, arg);
             if (body && body.go != self.go)
