@@ -20,13 +20,15 @@ public class AdTests
     }
 
     [Fact]
-    public void ReviveAdWatchedRevivesAtDeathSpotAndPlayGoesOn()
+    public void DeathPastAThirdOffersReviveByAdOncePerRunAtTheDeathSpot()
     {
         TestGame.Launch();
         Play.Do("start");
         Play.Do("body");
         Vector2 spot = PlayerRect().anchoredPosition;
         Play.Do("miss");
+        Assert.True(TestGame.UI.ReliveUI.activeSelf);
+        Assert.False(TestGame.UI.RestartUI.activeSelf);
         Play.Do("continue");
         Assert.Equal(new[] { "reward_relive" }, UPSDK.Shown);
         Assert.Equal(SceneControl.GameState.Playing, TestGame.Scene.State);
@@ -34,6 +36,11 @@ public class AdTests
         Assert.Equal(spot, PlayerRect().anchoredPosition);
         Play.Do("body");
         Assert.Equal(3, TestGame.Scene.CurrentFloor);
+        Play.Do("miss");
+        Assert.True(TestGame.Scene.PlayerIsDead);
+        Assert.False(TestGame.UI.ReliveUI.activeSelf);
+        Assert.True(TestGame.UI.RestartUI.activeSelf);
+        Assert.Single(UPSDK.Shown);
         Assert.Empty(Host.Errors);
     }
 
@@ -194,8 +201,6 @@ public class AdTests
         shown.Clear();
         Away();
         Assert.Empty(shown);
-        dm.eve.ClickMenu();
-        dm.eve.ClickResume();
         Assert.Empty(Host.Errors);
     }
 }

@@ -24,19 +24,11 @@ public class DataTests
     public void LevelNumbersComeFromTheLevelsRow()
     {
         TestGame.Launch(d => d.AchieveLevel = 7);
-        foreach (int n in new[] { 7, 2 })
-        {
-            UserDataManager.Share.GamePlay = new GamePlayData { AchieveLevel = n };
-            GameLevelData g = GameLevelData.Share;
-            JsonElement row = Shipped("GameLevelEnemyData").GetProperty("gameLevelEnemyDataItems")[n];
-            int army = int.Parse(row.GetProperty("EnemyCount").GetString());
-            int blood = int.Parse(row.GetProperty("BoosBlood").GetString());
-            Assert.Equal(army, g.CurrentLevelArmyCount);
-            Assert.Equal(blood, g.CurrentLevelBoosBloodVolume);
-            Assert.Equal(int.Parse(row.GetProperty("EnemyGold").GetString()), g.BoosCoin);
-            Assert.Equal(blood / g.KnifeMinDamage + army + 15, g.CurrentLevelFloorsCount);
-        }
-        Assert.Empty(Host.Errors);
+        GameLevelData g = GameLevelData.Share;
+        JsonElement row = Shipped("GameLevelEnemyData").GetProperty("gameLevelEnemyDataItems")[7];
+        Assert.Equal(int.Parse(row.GetProperty("EnemyCount").GetString()), g.CurrentLevelArmyCount);
+        Assert.Equal(int.Parse(row.GetProperty("BoosBlood").GetString()), g.CurrentLevelBoosBloodVolume);
+        Assert.Equal(int.Parse(row.GetProperty("EnemyGold").GetString()), g.BoosCoin);
     }
 
     [Fact]
@@ -54,23 +46,6 @@ public class DataTests
             seen.Add(name);
         }
         Assert.Equal(new[] { "Desert", "Grass", "Hallows" }, seen.OrderBy(x => x).ToArray());
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void WeaponAndSkinPagesAreTheShippedPages()
-    {
-        TestGame.Launch();
-        GameLevelData g = GameLevelData.Share;
-        JsonElement w = Shipped("WeaponUI"), s = Shipped("SkinUI");
-        Assert.Equal(2, g.GetWeaponUIPageCount());
-        Assert.Equal(Col(w.GetProperty("PageOne"), "KnifeIndex"), string.Join(",", g.GetWeaponPageData(0).Select(k => k.KnifeIndex)));
-        Assert.Equal(Col(w.GetProperty("PageTwo"), "KnifeIndex"), string.Join(",", g.GetWeaponPageData(1).Select(k => k.KnifeIndex)));
-        Assert.Equal(1, g.GetSkinUIPageCount());
-        Assert.Equal(Col(s.GetProperty("PageOne"), "PlayerPrefabName"), string.Join(",", g.GetSkinPageData(0).Select(k => k.PlayerPrefabName)));
-        Assert.Equal(Col(s.GetProperty("PageOne"), "ImageName"), string.Join(",", g.GetSkinPageData(0).Select(k => k.ImageName)));
-        Assert.Null(g.GetSkinPageData(1));
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]

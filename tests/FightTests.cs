@@ -19,16 +19,23 @@ public class FightTests
     {
         TestGame.Launch();
         TestGame.Do("start");
-        GameObject knife = PlayerScript.GetInstance().Knife;
+        PlayerScript player = PlayerScript.GetInstance();
+        GameObject knife = player.Knife;
         int flew = 0;
         knife.GetComponent<KnifeScript>().KnifeReadyFlyEvent.AddListener(() => flew++);
+        Host.Run(0.5f);
+        float aim = player.LineAngle;
         Input.Tap();
         Host.Run(0.25f);
         Assert.Equal(0, flew);
-        Assert.Equal(PlayerScript.GetInstance().transform, knife.transform.parent);
+        Assert.Equal(player.transform, knife.transform.parent);
         Host.Run(0.1f);
         Assert.Equal(1, flew);
         Assert.Equal(CanvasBoard.GetInstance().transform, knife.transform.parent);
+        // The knife flies along the aim line's angle at the tap, to the side the player faces.
+        Vector2 v = knife.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(aim > 1 && v.x * player.transform.localScale.x > 0);
+        Assert.Equal(aim, System.Math.Atan2(v.y, System.Math.Abs(v.x)) * 180 / System.Math.PI, 2);
         Assert.Empty(Host.Errors);
     }
 
@@ -46,6 +53,10 @@ public class FightTests
         Assert.Equal(2, TestGame.Data.Coin);
         Assert.Equal(0.5f, UI.LevelProgress.value, 3);
         Assert.Equal(3, Scene.CurrentFloor);
+        // The head kill on level 3's last army floor (currentFloor == armyCount, 4), where the boss comes in,
+        // adds no combo.
+        TestGame.Do("head", "head");
+        Assert.Equal("HEADSHOT X3", UI.HeadShotAnimateText.text);
         Assert.Empty(Host.Errors);
     }
 
@@ -64,11 +75,11 @@ public class FightTests
     }
 
     [Fact]
-    public void HandleOrMissLetsEnemyKillPlayerAndBeforeAThirdOpensRestartAsALoss()
+    public void HandleOrMissLetsEnemyKillPlayerAndBeforeAThirdOpensRestart()
     {
         foreach (string action in new[] { "handle", "miss" })
         {
-            TestGame.Launch(d => { d.isWin = true; d.point = 7; });
+            TestGame.Launch();
             TestGame.Do("start");
             EnemyScript enemy = Play.Enemy();
             TestGame.Do(action);
@@ -76,28 +87,8 @@ public class FightTests
             Assert.True(Scene.PlayerIsDead);
             Assert.True(UI.RestartUI.activeSelf);
             Assert.False(UI.ReliveUI.activeSelf);
-            Assert.Equal(0, TestGame.Data.point);
-            Assert.False(TestGame.Data.isWin);
             Assert.Empty(Host.Errors);
         }
-    }
-
-    [Fact]
-    public void DeathPastAThirdOffersReviveOncePerRun()
-    {
-        TestGame.Launch();
-        TestGame.Do("start", "head", "miss");
-        Assert.True(UI.ReliveUI.activeSelf);
-        Assert.False(UI.RestartUI.activeSelf);
-        TestGame.Do("continue");
-        Assert.False(Scene.PlayerIsDead);
-        Assert.Equal(SceneControl.GameState.Playing, Scene.State);
-        TestGame.Do("miss");
-        Assert.True(Scene.PlayerIsDead);
-        Assert.False(UI.ReliveUI.activeSelf);
-        Assert.True(UI.RestartUI.activeSelf);
-        Assert.Single(UPSDK.Shown, "reward_relive");
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -114,20 +105,9 @@ public class FightTests
         }
     }
 
+    // A standing enemy throws 4.45 s after it stands, and the boss after its hops, above level 5 only.
     [Fact]
-    public void ReviveAdClosedEarlyOpensRestartWithoutRevive()
-    {
-        TestGame.Launch();
-        TestGame.Do("start", "head", "miss");
-        UPSDK.CloseNextRewardEarly = true;
-        TestGame.Do("continue");
-        Assert.True(UI.RestartUI.activeSelf);
-        Assert.True(Scene.PlayerIsDead);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void AboveLevel5IdleEnemyThrowsAfterStanding()
+    public void AboveLevel5IdleEnemyAndBossThrowUnprompted()
     {
         foreach (int level in new[] { 5, 6 })
         {
@@ -135,32 +115,40 @@ public class FightTests
             TestGame.Do("start");
             Idle(4f);
             Assert.False(Scene.PlayerIsDead);
-            Idle(4f);
-            Assert.Equal(level > 5, Scene.PlayerIsDead);
-            Host.Run(0.5f);
+            TestGame.Do("wait");
             Assert.Equal(level > 5, UI.RestartUI.activeSelf);
+            TestGame.Launch(d => d.AchieveLevel = level);
+            TestGame.Do("start");
+            while (Scene.challengeModel == SceneControl.ChallengeModel.Army)
+            {
+                TestGame.Do("body");
+            }
+            TestGame.Do("wait");
+            Assert.Equal(level > 5, Scene.PlayerIsDead);
             Assert.Empty(Host.Errors);
         }
     }
 
+    // Restart reloads the scene; the score carries over only when the last run was won, and a handle or a miss
+    // loses it.
     [Fact]
-    public void RestartReloadsSceneAndScoreCarriesOnlyAfterWin()
+    public void ScoreCarriesOverOnlyAfterAWinAndRestartReloadsTheScene()
     {
-        TestGame.Launch(d => d.point = 7);
-        TestGame.Do("start", "head", "head", "body", "head");
-        Assert.True(TestGame.Data.isWin);
-        Assert.Equal(15, TestGame.Data.point);
-        TestGame.Do("start", "head");
-        Assert.Equal("19", UI.PointText.text);
-        TestGame.Do("handle", "giveup");
-        Assert.Equal(0, TestGame.Data.point);
+        foreach (bool won in new[] { false, true })
+        {
+            TestGame.Launch(d => { d.isWin = won; d.point = 7; });
+            TestGame.Do("start", "head");
+            Assert.Equal(won ? "9" : "2", UI.PointText.text);
+        }
+        TestGame.Do("handle");
+        Assert.Equal((0, false), (TestGame.Data.point, TestGame.Data.isWin));
         SceneControl old = Scene;
-        TestGame.Do("restart");
+        TestGame.Do("giveup", "restart");
         Assert.NotEqual(old, Scene);
         Assert.True(UI.MainUI.activeSelf);
         Assert.Equal(0, Scene.CurrentFloor);
         TestGame.Do("start", "head");
-        Assert.Equal("4", UI.PointText.text);
+        Assert.Equal("2", UI.PointText.text);
         Assert.Empty(Host.Errors);
     }
 

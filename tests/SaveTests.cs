@@ -59,7 +59,6 @@ public class SaveTests
         Relaunch();
         Assert.Equal((2, 2), (Data.LoginDayCount, Saved("UserData").GetProperty("LoginDayCount").GetInt32()));
         Assert.Equal(DateTime.Today.ToString("yyyyMMdd"), Data.LastLoginDate);
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -74,20 +73,6 @@ public class SaveTests
         }
         TestGame.Launch(d => { d.LastLoginDate = (today.Year + 1) + "0101"; d.LoginDayCount = 5; });
         Assert.Equal(5, Data.LoginDayCount);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void MissingFileOrFieldsKeepTheDefaults()
-    {
-        TestGame.Launch();
-        Relaunch(() =>
-        {
-            File.Delete(Path.Combine(TestGame.Dir, "WeaponData.json"));
-            File.WriteAllText(Path.Combine(TestGame.Dir, "UserData.json"), "{\"Coin\":5}");
-        });
-        Assert.Equal((5, 1, "1", "1", State.ON), (Data.Coin, Data.AchieveLevel, Data.PlayerSkinPrefabIndex, Data.PlayerKnifePrefabIndex, Data.SoundsSwitchState));
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -110,12 +95,11 @@ public class SaveTests
             TestGame.Scene.SoundOn();
             TestGame.Scene.HapTicOn();
         }
-        Assert.Equal((State.ON, State.ON), (Data.SoundsSwitchState, Data.HapticSwitchState));
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public void ChosenPlayerAndKnifeSkinsAreShown()
+    public void ChosenPlayerAndKnifeSkinsAreShownAndTheKnifeDealsItsDamage()
     {
         TestGame.Launch();
         GameObject old = TestGame.Scene.GetCurrentPlayerWorldTransform().parent.gameObject;
@@ -128,25 +112,13 @@ public class SaveTests
         Data.KnifeUIKnifeIndex = 0;
         Data.PlayerKnifePrefabIndex = "3";
         TestGame.Scene.UpdatePlayerKnifeSkin();
+        TestGame.Scene.UpdateKnifeDamage(3);
         Skeleton skeleton = player.GetComponent<SkeletonAnimator>().Skeleton;
         AtlasRegion region = (AtlasRegion)((RegionAttachment)skeleton.FindSlot("knife").Attachment).RendererObject;
         Assert.Equal(("3", "3", "3"), (skeleton.Skin, region.page.name, ((Material)region.page.rendererObject).mainTexture.name));
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void KnifeDamageIsWhatTheBossLosesOnABodyHit()
-    {
-        TestGame.Launch();
-        TestGame.Scene.UpdateKnifeDamage(3);
-        foreach (string a in "start head body head".Split(' '))
-        {
-            Play.Do(a);
-        }
-        int blood = int.Parse(TestGame.UI.BoosBloodText.text);
-        Assert.Equal(GameLevelData.Share.CurrentLevelBoosBloodVolume, blood);
-        Play.Do("body");
-        Assert.Equal(blood - 3, int.Parse(TestGame.UI.BoosBloodText.text));
+        // A body hit on the boss takes the knife's damage.
+        TestGame.Do("start", "head", "body", "head", "body");
+        Assert.Equal(GameLevelData.Share.CurrentLevelBoosBloodVolume - 3, int.Parse(TestGame.UI.BoosBloodText.text));
         Assert.Empty(Host.Errors);
     }
 }

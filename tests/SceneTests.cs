@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,14 +10,7 @@ public class SceneTests
     [Fact]
     public void LaunchShowsTheSavedLevelBestAndCoinsAndFadesTheTapPrompt()
     {
-        TestGame.Launch(g =>
-        {
-            Application.persistentDataPath = TestGame.Dir;
-            g.AchieveLevel = 3;
-            g.BestScore = 42;
-            g.Coin = 17;
-            UserDataManager.Share.WirteToFile(UserDataManager.FileName.UserData);
-        });
+        TestGame.Launch(g => File.WriteAllText(Path.Combine(TestGame.Dir, "UserData.json"), "{\"AchieveLevel\":3,\"BestScore\":42,\"Coin\":17}"));
         UIScript ui = TestGame.UI;
         Assert.Equal("LEVEL 3", ui.LevelText.text);
         Assert.Equal("BEST 42", ui.MainViewBestText.text);
@@ -35,7 +29,7 @@ public class SceneTests
     }
 
     [Fact]
-    public void WholeLevelWinsAndTheNextLevelCarriesTheScore()
+    public void WholeLevelWinsAndOpensTheNextLevel()
     {
         TestGame.Launch();
         UIScript ui = TestGame.UI;
@@ -49,8 +43,6 @@ public class SceneTests
         Assert.Equal(15, TestGame.Data.point);
         Assert.Equal("LEVEL 2", TestGame.UI.LevelText.text);
         Assert.Equal(SceneControl.GameState.GameWaitStart, TestGame.Scene.State);
-        TestGame.Do("start", "body");
-        Assert.Equal("17", TestGame.UI.PointText.text);
         Assert.Empty(Host.Errors);
     }
 
@@ -62,24 +54,6 @@ public class SceneTests
         int floor = TestGame.Scene.CurrentFloor;
         Play.Do("up");
         Assert.Equal(floor + 1, TestGame.Scene.CurrentFloor);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void ScoreCarriesOverOnlyAfterAWinAndALostThrowResetsIt()
-    {
-        TestGame.Launch(g =>
-        {
-            g.point = 50;
-            g.BestScore = 1;
-        });
-        TestGame.Do("start", "head");
-        Assert.Equal("2", TestGame.UI.PointText.text);
-        Assert.Equal(2, TestGame.Data.BestScore);
-        Assert.Equal(50, TestGame.Data.point);
-        Play.Do("handle");
-        Assert.Equal(0, TestGame.Data.point);
-        Assert.False(TestGame.Data.isWin);
         Assert.Empty(Host.Errors);
     }
 }

@@ -27,6 +27,11 @@ static class TestGame
 
     public static void Launch(Action<GamePlayData> setup = null)
     {
+        // The last test's scene unloads first, saving into its own folder, so that the new folder starts empty.
+        if (Scene)
+        {
+            UnityEngine.Object.Destroy(Scene.gameObject);
+        }
         Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Dir);
         UserDataManager.Share.GamePlay = new GamePlayData();

@@ -157,6 +157,12 @@ namespace DG.Tweening
                 {
                     continue;
                 }
+                // Safe mode: a tween whose target is destroyed dies with it, its callbacks unfired.
+                if (t.target is UnityEngine.Object o && !o)
+                {
+                    t.Kill();
+                    continue;
+                }
                 try
                 {
                     if (t.Step(dt) >= 0)
