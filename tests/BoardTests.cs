@@ -74,7 +74,7 @@ public class BoardTests
         return new HashSet<int>(at.Where((v, i) => i > 0 && Math.Round(v.x) == Math.Round(at[i - 1].x) && Math.Abs(v.y - floorY) < 0.01f).Select(v => (int)Math.Round(v.x)));
     }
 
-    // Up to level 50 the boss rests where it lands and on its four fixed places; above, anywhere between the
+    // Up to level 50 the boss rests where it lands and on its fixed places; above, anywhere between the
     // top floor's head and its own edge.
     static void AssertHops(EnemyScript boss, HashSet<int> rests, float landing)
     {
