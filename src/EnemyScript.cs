@@ -478,7 +478,7 @@ public class EnemyScript : MonoBehaviour
         float x = ((!((double)currentPlayerWorldTransform.localScale.x < 0.0)) ? (position.x - 0.1f) : (position.x + 0.1f));
         Vector3 endValue = new Vector3(x, position.y, position.z);
         knife.transform.SetParent(base.transform);
-        knife.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        knife.transform.localRotation = Quaternion.identity;
         Color color = knife.GetComponent<SpriteRenderer>().color;
         knife.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 1f);
         DOTween.To(() => knife.transform.position, (Vector3 pos) =>
@@ -879,20 +879,21 @@ public class EnemyScript : MonoBehaviour
             // Facing left (negative x scale), slots run from the outer edge toward the top-floor
             // head x. For example, with designWidth 720 and head x 360, slot 0 is 650, slot 1 is
             // 600, slot 2 is 480 and slot 3 is 360. Facing right gives slot 1 at 240, slot 2 at
-            // 120, and slots 0 and 3 at 70.
+            // 120, and slots 0 and 3 at 70. On a screen narrower than 0.47 width to height, the
+            // outer slots are 35 from the edge instead of 70.
             switch (num2)
             {
                 case 0:
                     if ((double)base.transform.localScale.x < 0.0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                         {
                             num = CanvasBoard.designWidth - 70f;
                             break;
                         }
                         num = CanvasBoard.designWidth - 35f;
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                     {
                         num = 70f;
                     }
@@ -904,14 +905,14 @@ public class EnemyScript : MonoBehaviour
                 case 1:
                     if ((double)base.transform.localScale.x < 0.0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                         {
                             num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * 0.6666667f;
                             break;
                         }
                         num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * 0.6666667f;
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                     {
                         num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * 0.6666667f;
                     }
@@ -923,14 +924,14 @@ public class EnemyScript : MonoBehaviour
                 case 2:
                     if ((double)base.transform.localScale.x < 0.0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                         {
                             num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
                             break;
                         }
                         num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                     {
                         num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (1f / 3f);
                     }
@@ -942,14 +943,14 @@ public class EnemyScript : MonoBehaviour
                 case 3:
                     if ((double)base.transform.localScale.x < 0.0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                         {
                             num = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
                             break;
                         }
                         num = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelWidth) > 0.47)
+                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
                     {
                         num = 70f;
                     }

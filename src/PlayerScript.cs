@@ -51,10 +51,12 @@ public class PlayerScript : MonoBehaviour
 
     private Sequence seq;
 
+    private Tween lineTween;
+
     private void Update()
     {
-        // Input is only read while a knife is held; SwipeKnife clears the flag and loadKnife sets
-        // it again, so one tap throws exactly one knife.
+        // Input is only read while a knife is held; the tap clears the flag and loadKnife sets it
+        // again, so one tap throws exactly one knife.
         if (KnifeInHand == false)
         {
             return;
@@ -66,8 +68,9 @@ public class PlayerScript : MonoBehaviour
         }
         if (Input.GetMouseButtonDown(0))
         {
-            // The line is hidden before the throw so the swing tweens stop at their next check and
-            // LineAngle stays at the value it had when the tap came.
+            KnifeInHand = false;
+            // The line is hidden before the throw so the swing tween is killed and LineAngle stays
+            // at the value it had when the tap came.
             hideLineAnimation();
             
             float waitTime = GetAnimationTime("gongji", GetComponent<Animator>());
@@ -115,8 +118,8 @@ public class PlayerScript : MonoBehaviour
         // the moment it was created.
         Vector3 lineAngle = line.transform.localEulerAngles;
         // Each leg of the swing calls the other on completion, so the line keeps moving between 0
-        // and lineBackGroundAnge until isHideLine is set.
-        DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), lineBackGroundAnge, lineMoveDuration).OnUpdate(() =>
+        // and lineBackGroundAnge until hideLineAnimation kills the running leg.
+        lineTween = DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), lineBackGroundAnge, lineMoveDuration).OnUpdate(() =>
         {
             if (!isHideLine)
                 this.lineAngle = line.transform.localEulerAngles.z;
@@ -130,7 +133,7 @@ public class PlayerScript : MonoBehaviour
             return;
         }
         Vector3 lineAngle = line.transform.localEulerAngles;
-        DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), 0, lineMoveDuration).OnUpdate(() =>
+        lineTween = DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), 0, lineMoveDuration).OnUpdate(() =>
         {
             if (!isHideLine)
                 this.lineAngle = line.transform.localEulerAngles.z;
@@ -139,6 +142,7 @@ public class PlayerScript : MonoBehaviour
     private void hideLineAnimation()
     {
         isHideLine = true;
+        lineTween.Kill();
         lineBackGround.GetComponent<Image>().fillAmount = 0;
         Vector3 euler = line.transform.localEulerAngles;
         // The angle is reset to 0 so the next swing always starts from the bottom.

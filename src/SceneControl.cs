@@ -118,6 +118,12 @@ public class SceneControl : MonoBehaviour
                         showADGetCoin();
                     }
                     break;
+                // A reward ad shown with no request pending, such as the win roll's gold ad, pays
+                // nothing; its flags are cleared so that no later request is paid without an ad.
+                case AdType.None:
+                    ThirdPartSdkScript.isRewarAdClosed = 0;
+                    ThirdPartSdkScript.ADDidSelectClose = false;
+                    break;
             }
         }
 
@@ -273,13 +279,17 @@ public class SceneControl : MonoBehaviour
     void reliveUIContinueButtonEvent()
     {
         Debug.Log("reliveUIContinueButtonEvent");
-        // adType is set even if no reward ad is ready. In that case no ad is shown, and adType
-        // stays PlayerRelive until an SDK flag changes.
+        // adType is set even if no reward ad is ready. In that case no ad is shown, the restart
+        // screen follows, and adType stays PlayerRelive until an SDK flag changes.
         adType = AdType.PlayerRelive;
         Debug.Log("ThirdPartSdkScript.IsRewardReady " + ThirdPartSdkScript.IsRewardReady);
         if (ThirdPartSdkScript.IsRewardReady)
         {
             ThirdPartSdkScript.ShowReliveAd();
+        }
+        else
+        {
+            StartCoroutine(waitSecondShowRestartUI(playerDeadAnimationTime));
         }
         unBindReliveUIEvent();
     }
@@ -941,12 +951,12 @@ public class SceneControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Credits coins when a dropped coin reaches the panel. The amount depends on the mode at that
-    /// moment, so a boss kill reads Boos mode here.
+    /// Credits coins when a dropped coin reaches the panel. The amount depends on the mode when the
+    /// coin dropped, so the last army kill, which brings the boss in, still pays the enemy coin.
     /// </summary>
-    void getCoin()
+    void getCoin(ChallengeModel model)
     {
-        switch (challengeModel)
+        switch (model)
         {
             case ChallengeModel.Army:
                 UserDataManager.Share.GamePlay.Coin += GameLevelData.Share.EnemyCoin;
@@ -1173,6 +1183,7 @@ public class SceneControl : MonoBehaviour
         }
         player.transform.SetParent(canvasBoardScript.transform, false);
         player.transform.localScale = new Vector3(-player.transform.localScale.x, player.transform.localScale.y, player.transform.localScale.z);
+        player.GetComponent<RectTransform>().anchoredPosition = new Vector2(CanvasBoard.designWidth / 2f, CanvasBoard.FullFloorStartY);
         playerScript = player.GetComponent<PlayerScript>();
     }
 
@@ -1220,7 +1231,8 @@ public class SceneControl : MonoBehaviour
     }
 
     /// <summary>
-    /// A pool of three coins, which limits how many drop animations can run at once.
+    /// A pool of three coins for the drop animations; GetCoin makes another only while all three
+    /// are in use.
     /// </summary>
     void createkillgetcoinpool()
     {
@@ -1233,12 +1245,12 @@ public class SceneControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first inactive coin. The fallback GameObject is created on every call and used
-    /// only when all three are active, and that fallback has no Rigidbody2D.
+    /// Returns the first inactive coin. Only when all three are active is a new coin made, outside
+    /// the pool.
     /// </summary>
     GameObject GetCoin()
     {
-        GameObject killgetcoin = new GameObject();
+        GameObject killgetcoin = null;
         foreach (var coin in killgetcoins)
         {
             if (!coin.gameObject.active)
@@ -1246,6 +1258,10 @@ public class SceneControl : MonoBehaviour
                 killgetcoin = coin;
                 break;
             }
+        }
+        if (killgetcoin == null)
+        {
+            killgetcoin = Instantiate(KillGetCoin, transform, false);
         }
         killgetcoin.gameObject.SetActive(true);
         return killgetcoin;
@@ -1257,16 +1273,17 @@ public class SceneControl : MonoBehaviour
     /// </summary>
     IEnumerator waitToCoinPanel(GameObject coin)
     {
+        ChallengeModel model = challengeModel;
         yield return new WaitForSeconds(1.2f);
-        CoinToPanel(coin);
+        CoinToPanel(coin, model);
     }
 
-    void CoinToPanel(GameObject coin)
+    void CoinToPanel(GameObject coin, ChallengeModel model)
     {
         coin.transform.DOMove(GoldPanelCoin.transform.position, 0.5f).OnComplete(() =>
         {
             coin.gameObject.SetActive(false);
-            getCoin();
+            getCoin(model);
         });
     }
 

@@ -45,15 +45,19 @@ public class AdTests
     }
 
     [Fact]
-    public void ReviveAdClosedEarlyOpensRestartPanel()
+    public void ReviveAdClosedEarlyOrNotLoadedOpensRestartPanel()
     {
-        TestGame.Launch();
-        ReachRevivePanel();
-        UPSDK.CloseNextRewardEarly = true;
-        Play.Do("continue");
-        Assert.True(TestGame.UI.RestartUI.activeSelf);
-        Assert.True(TestGame.Scene.PlayerIsDead);
-        Assert.Empty(Host.Errors);
+        foreach (bool loaded in new[] { true, false })
+        {
+            TestGame.Launch();
+            ReachRevivePanel();
+            UPSDK.CloseNextRewardEarly = loaded;
+            UPSDK.NoRewardAd = !loaded;
+            Play.Do("continue");
+            Assert.True(TestGame.UI.RestartUI.activeSelf);
+            Assert.True(TestGame.Scene.PlayerIsDead);
+            Assert.Empty(Host.Errors);
+        }
     }
 
     static int SavedCoin()
@@ -137,6 +141,11 @@ public class AdTests
         Host.Run(1);
         Assert.Equal(7, TestGame.Data.AchieveLevel);
         Assert.Equal(new[] { "reward_gold" }, UPSDK.Shown);
+        Assert.Equal(coin, TestGame.Data.Coin);
+        // Its reward is spent: a coin request in the next run, with no ad loaded, pays nothing.
+        UPSDK.NoRewardAd = true;
+        TestGame.Do("start", "miss", "coin");
+        Host.Run(0.5f);
         Assert.Equal(coin, TestGame.Data.Coin);
         Assert.Empty(Host.Errors);
     }

@@ -26,8 +26,12 @@ public class FightTests
         Host.Run(0.5f);
         float aim = player.LineAngle;
         Input.Tap();
-        Host.Run(0.25f);
+        Host.Run(0.1f);
+        // A second tap before the throw throws nothing, and the hidden line rests at the bottom.
+        Input.Tap();
+        Host.Run(0.15f);
         Assert.Equal(0, flew);
+        Assert.Equal(0, player.line.transform.localEulerAngles.z);
         Assert.Equal(player.transform, knife.transform.parent);
         Host.Run(0.1f);
         Assert.Equal(1, flew);
@@ -36,6 +40,8 @@ public class FightTests
         Vector2 v = knife.GetComponent<Rigidbody2D>().velocity;
         Assert.True(aim > 1 && v.x * player.transform.localScale.x > 0);
         Assert.Equal(aim, System.Math.Atan2(v.y, System.Math.Abs(v.x)) * 180 / System.Math.PI, 2);
+        Host.Run(0.2f);
+        Assert.Equal(1, flew);
         Assert.Empty(Host.Errors);
     }
 
@@ -54,9 +60,10 @@ public class FightTests
         Assert.Equal(0.5f, UI.LevelProgress.value, 3);
         Assert.Equal(3, Scene.CurrentFloor);
         // The head kill on level 3's last army floor (currentFloor == armyCount, 4), where the boss comes in,
-        // adds no combo.
+        // adds no combo, and its coin is an enemy's, not the boss's.
         TestGame.Do("head", "head");
         Assert.Equal("HEADSHOT X3", UI.HeadShotAnimateText.text);
+        Assert.Equal(4, TestGame.Data.Coin);
         Assert.Empty(Host.Errors);
     }
 

@@ -108,6 +108,7 @@ public class SaveTests
         GameObject player = TestGame.Scene.GetCurrentPlayerWorldTransform().parent.gameObject;
         Assert.False(old);
         Assert.Equal("2(Clone)", player.name);
+        Assert.Equal(new Vector2(CanvasBoard.designWidth / 2f, CanvasBoard.FullFloorStartY), player.GetComponent<RectTransform>().anchoredPosition);
         Data.KnifeInPageIndex = 1;
         Data.KnifeUIKnifeIndex = 0;
         Data.PlayerKnifePrefabIndex = "3";

@@ -42,6 +42,7 @@ static class TestGame
         ThirdPartSdkScript.isRewarAdClosed = 0;
         ThirdPartSdkScript.ADDidSelectClose = false;
         UPSDK.CloseNextRewardEarly = false;
+        UPSDK.NoRewardAd = false;
         UPSDK.Shown.Clear();
         UnityEngine.Random.InitState(1);
         Host.Errors.Clear();

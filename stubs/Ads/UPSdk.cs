@@ -10,8 +10,9 @@ namespace Polymer
 
         public static Action<bool> RewardClosed;
 
-        // Host side: the next rewarded ad is closed before its end (no reward); what was shown.
+        // Host side: the next rewarded ad is closed before its end (no reward); no rewarded ad is loaded; what was shown.
         public static bool CloseNextRewardEarly;
+        public static bool NoRewardAd;
         public static List<string> Shown = new List<string>();
         public static bool BannerShown;
 
@@ -22,7 +23,7 @@ namespace Polymer
 
         public static bool isRewardReady()
         {
-            return isInit;
+            return isInit && !NoRewardAd;
         }
 
         public static bool isInterstitialReady()
