@@ -108,10 +108,11 @@ public class PlayerScript : MonoBehaviour
 
     private void lineUpAnimation()
     {
-        // While the line is hidden the up/down chain stops here and LineAngle keeps the angle of the
-        // tap; showLineAnimation restarts it.
+        // While the line is hidden the up/down chain stops here and only records the final angle;
+        // showLineAnimation restarts it.
         if (isHideLine)
         {
+            this.lineAngle = line.transform.localEulerAngles.z;
             return;
         }
         // The start angle is captured once as a copy, so the tween always runs from the angle at
@@ -121,8 +122,7 @@ public class PlayerScript : MonoBehaviour
         // and lineBackGroundAnge until hideLineAnimation kills the running leg.
         lineTween = DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), lineBackGroundAnge, lineMoveDuration).OnUpdate(() =>
         {
-            if (!isHideLine)
-                this.lineAngle = line.transform.localEulerAngles.z;
+            this.lineAngle = line.transform.localEulerAngles.z;
         }).OnComplete(() => lineDownAnimation());
     }
 
@@ -130,13 +130,13 @@ public class PlayerScript : MonoBehaviour
     {
         if (isHideLine)
         {
+            this.lineAngle = line.transform.localEulerAngles.z;
             return;
         }
         Vector3 lineAngle = line.transform.localEulerAngles;
         lineTween = DOTween.To(() => lineAngle.z, x => line.transform.localEulerAngles = new Vector3(lineAngle.x, lineAngle.y, x), 0, lineMoveDuration).OnUpdate(() =>
         {
-            if (!isHideLine)
-                this.lineAngle = line.transform.localEulerAngles.z;
+            this.lineAngle = line.transform.localEulerAngles.z;
         }).OnComplete(() => lineUpAnimation());
     }
     private void hideLineAnimation()
