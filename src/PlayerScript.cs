@@ -546,5 +546,4 @@ public class PlayerScript : MonoBehaviour
     }
 
 
-    private static DG.Tweening.Core.DOGetter<float> rh = null;
 }

@@ -1405,7 +1405,6 @@ public class SceneControl : MonoBehaviour
         }
         return instance;
     }
-    static TweenCallback rl;
 
     float defaultForceY;
 

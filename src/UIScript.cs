@@ -107,7 +107,6 @@ public class UIScript : MonoBehaviour
 
     private static UIScript instance;
 
-    private static TweenCallback rz;
     private void Awake()
     {
         SceneControl = SceneControl.GetInstance();
