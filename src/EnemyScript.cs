@@ -165,8 +165,8 @@ public class EnemyScript : MonoBehaviour
         Hand.GetComponent<Canvas>().sortingLayerName = "Hand";
         // Sound and haptic settings are read once here, so a later change does not reach an
         // existing enemy.
-        soundSwitch = ((UserDataManager.Share.GamePlay.SoundsSwitchState != GamePlayData.switchState.ON) ? false : true);
-        hapTic = ((UserDataManager.Share.GamePlay.HapticSwitchState != GamePlayData.switchState.ON) ? false : true);
+        soundSwitch = UserDataManager.Share.GamePlay.SoundsSwitchState == GamePlayData.switchState.ON;
+        hapTic = UserDataManager.Share.GamePlay.HapticSwitchState == GamePlayData.switchState.ON;
         DOTween.Init();
     }
 
@@ -182,7 +182,7 @@ public class EnemyScript : MonoBehaviour
     /// </summary>
     private void initKnife()
     {
-        knife = UnityEngine.Object.Instantiate(KnifePrefab);
+        knife = Instantiate(KnifePrefab);
         knife.transform.SetParent(KnifeInitPointPrefab.transform.parent, false);
         knife.transform.position = KnifeInitPointPrefab.transform.position;
         knife.GetComponent<KnifeScript>().turnOnKnifeColisTrigger();
@@ -194,26 +194,26 @@ public class EnemyScript : MonoBehaviour
         // Each scale axis is multiplied by 165.5. For example, 0.01 becomes 1.655, and x is
         // mirrored when the enemy's x scale is non-negative. ReloadKnife mirrors on the opposite
         // sign.
-        if ((double)base.transform.localScale.x < 0.0)
+        if (transform.localScale.x < 0)
         {
             knife.transform.localScale = knife.transform.localScale * KnifeLoadScaleMuliptle;
         }
         else
         {
-            knife.transform.localScale = new Vector3(0f - knife.transform.localScale.x * KnifeLoadScaleMuliptle, knife.transform.localScale.y * KnifeLoadScaleMuliptle, knife.transform.localScale.z * KnifeLoadScaleMuliptle);
+            knife.transform.localScale = new Vector3(-knife.transform.localScale.x * KnifeLoadScaleMuliptle, knife.transform.localScale.y * KnifeLoadScaleMuliptle, knife.transform.localScale.z * KnifeLoadScaleMuliptle);
         }
     }
 
     public void ReloadKnife()
     {
         initKnife();
-        if ((double)base.transform.localScale.x > 0.0)
+        if (transform.localScale.x > 0)
         {
             knife.transform.localScale = knife.transform.localScale * KnifeLoadScaleMuliptle;
         }
         else
         {
-            knife.transform.localScale = new Vector3(0f - knife.transform.localScale.x * KnifeLoadScaleMuliptle, knife.transform.localScale.y * KnifeLoadScaleMuliptle, knife.transform.localScale.z * KnifeLoadScaleMuliptle);
+            knife.transform.localScale = new Vector3(-knife.transform.localScale.x * KnifeLoadScaleMuliptle, knife.transform.localScale.y * KnifeLoadScaleMuliptle, knife.transform.localScale.z * KnifeLoadScaleMuliptle);
         }
     }
 
@@ -231,7 +231,7 @@ public class EnemyScript : MonoBehaviour
             KillCurrentPlayAnimation();
             // The knife's Rigidbody2D is removed so it no longer simulates. The knife object is
             // left in place.
-            UnityEngine.Object.Destroy(knife.GetComponent<Rigidbody2D>());
+            Destroy(knife.GetComponent<Rigidbody2D>());
             GetComponent<Animator>().SetTrigger("baotou");
             hitHeadDeadAnimation();
             DisableSelfCompoment();
@@ -246,7 +246,7 @@ public class EnemyScript : MonoBehaviour
             Debug.Log("boadyBruise");
             isBeDead = true;
             KillCurrentPlayAnimation();
-            UnityEngine.Object.Destroy(knife.GetComponent<Rigidbody2D>());
+            Destroy(knife.GetComponent<Rigidbody2D>());
             GetComponent<Animator>().SetTrigger("shouji");
             hitBodyDeadAnimation();
             DisableSelfCompoment();
@@ -256,7 +256,7 @@ public class EnemyScript : MonoBehaviour
 
     private void KillCurrentPlayAnimation()
     {
-        TweenExtensions.Kill(enemyMoveSeq);
+        enemyMoveSeq.Kill();
     }
 
     private void DisableSelfCompoment()
@@ -274,20 +274,20 @@ public class EnemyScript : MonoBehaviour
         GetComponent<Canvas>().sortingLayerName = "Human";
         // Direction is +1 when the enemy's x scale is negative, else −1. Head force is (±100, 50 ×
         // 8 = 400) and torque is ±38 × 10 = 380.
-        int num = ((!((double)base.transform.localScale.x < 0.0)) ? (-1) : 1);
-        Rigidbody2D component = GetComponent<Rigidbody2D>();
+        int direction = transform.localScale.x < 0 ? 1 : -1;
+        Rigidbody2D rigid = GetComponent<Rigidbody2D>();
         // In boss mode the freeze flags are cleared so the body can move and spin. The centre of
         // mass is raised by rigiBodyCenterOfMassOffsetY (0.3 by default).
         if (sceneControl.challengeModel == SceneControl.ChallengeModel.Boos)
         {
-            component.constraints = ~RigidbodyConstraints2D.FreezeAll;
-            component.centerOfMass = new Vector2(component.centerOfMass.x, component.centerOfMass.y + rigiBodyCenterOfMassOffsetY);
+            rigid.constraints = ~RigidbodyConstraints2D.FreezeAll;
+            rigid.centerOfMass = new Vector2(rigid.centerOfMass.x, rigid.centerOfMass.y + rigiBodyCenterOfMassOffsetY);
         }
         // The enemy must be non-kinematic before AddForce and AddTorque, or they have no effect.
-        component.isKinematic = false;
-        component.AddForce(new Vector2((float)num * hitHeadDeadAddForceX, hitHeadDeadAddForceY * enemyDeadAddForceMultiple));
-        component.AddTorque((float)num * enemyDeadAddTorque * enemyDeadAddTorqueMultiple);
-        StartCoroutine(waitSetRigiBodyMass(component));
+        rigid.isKinematic = false;
+        rigid.AddForce(new Vector2(direction * hitHeadDeadAddForceX, hitHeadDeadAddForceY * enemyDeadAddForceMultiple));
+        rigid.AddTorque(direction * enemyDeadAddTorque * enemyDeadAddTorqueMultiple);
+        StartCoroutine(waitSetRigiBodyMass(rigid));
     }
 
     private IEnumerator waitSetRigiBodyMass(Rigidbody2D RG2D)
@@ -305,17 +305,17 @@ public class EnemyScript : MonoBehaviour
         GetComponent<Canvas>().overrideSorting = true;
         GetComponent<Canvas>().sortingLayerName = "Human";
         // Body force is (±15, 38 × 8 = 304), with the same ±380 torque as a head hit.
-        int num = ((!((double)base.transform.localScale.x < 0.0)) ? (-1) : 1);
-        Rigidbody2D component = GetComponent<Rigidbody2D>();
+        int direction = transform.localScale.x < 0 ? 1 : -1;
+        Rigidbody2D rigid = GetComponent<Rigidbody2D>();
         if (sceneControl.challengeModel == SceneControl.ChallengeModel.Boos)
         {
-            component.constraints = ~RigidbodyConstraints2D.FreezeAll;
-            component.centerOfMass = new Vector2(component.centerOfMass.x, component.centerOfMass.y + rigiBodyCenterOfMassOffsetY);
+            rigid.constraints = ~RigidbodyConstraints2D.FreezeAll;
+            rigid.centerOfMass = new Vector2(rigid.centerOfMass.x, rigid.centerOfMass.y + rigiBodyCenterOfMassOffsetY);
         }
-        component.isKinematic = false;
-        component.AddForce(new Vector2((float)num * hitBodyDeadAddForceX, hitBodyDeadAddForceY * enemyDeadAddForceMultiple));
-        component.AddTorque((float)num * enemyDeadAddTorque * enemyDeadAddTorqueMultiple);
-        StartCoroutine(waitSetRigiBodyMass(component));
+        rigid.isKinematic = false;
+        rigid.AddForce(new Vector2(direction * hitBodyDeadAddForceX, hitBodyDeadAddForceY * enemyDeadAddForceMultiple));
+        rigid.AddTorque(direction * enemyDeadAddTorque * enemyDeadAddTorqueMultiple);
+        StartCoroutine(waitSetRigiBodyMass(rigid));
     }
 
     private void Dead()
@@ -331,25 +331,24 @@ public class EnemyScript : MonoBehaviour
     {
         // Only KnifeScript is removed here. The knife object goes when the enemy is destroyed 1.5
         // s later, if it is still parented under the enemy.
-        UnityEngine.Object.Destroy(knife.GetComponent<KnifeScript>());
+        Destroy(knife.GetComponent<KnifeScript>());
         StartCoroutine(waitScenondDestorySelf());
     }
 
     public void DestoryKnife()
     {
-        UnityEngine.Object.Destroy(knife.gameObject);
+        Destroy(knife.gameObject);
     }
 
     private IEnumerator waitScenondDestorySelf()
     {
         yield return new WaitForSeconds(timeToDestoryGameObject);
-        UnityEngine.Object.Destroy(base.gameObject);
+        Destroy(gameObject);
     }
 
     private void TurnOffCol()
     {
-        Collider2D[] headBodyCols = HeadBodyCols;
-        foreach (Collider2D collider2D in headBodyCols)
+        foreach (Collider2D collider2D in HeadBodyCols)
         {
             collider2D.enabled = false;
         }
@@ -357,8 +356,7 @@ public class EnemyScript : MonoBehaviour
 
     private void TurnOnCol()
     {
-        Collider2D[] headBodyCols = HeadBodyCols;
-        foreach (Collider2D collider2D in headBodyCols)
+        foreach (Collider2D collider2D in HeadBodyCols)
         {
             collider2D.enabled = true;
         }
@@ -384,10 +382,10 @@ public class EnemyScript : MonoBehaviour
             // Speed rises 0.005 per full 10 levels, using integer division. At level 37 that is 3
             // × 0.005 = 0.015, so the speed is 1.015. A 2 s "gongji" clip then waits 2 × 0.985 −
             // 0.6 = 1.37 s before the throw.
-            float num = (float)(UserDataManager.Share.GamePlay.AchieveLevel / 10) * 0.005f;
-            GetComponent<Animator>().speed = 1f + num;
+            float speedUp = UserDataManager.Share.GamePlay.AchieveLevel / 10 * 0.005f;
+            GetComponent<Animator>().speed = 1f + speedUp;
             float animationTime = GetAnimationTime("gongji", GetComponent<Animator>());
-            StartCoroutine(waitToAttack(animationTime * (1f - num) - 0.6f));
+            StartCoroutine(waitToAttack(animationTime * (1f - speedUp) - 0.6f));
             GetComponent<Animator>().SetTrigger("gongji");
             isPlayHandAnimation = true;
         }
@@ -469,15 +467,14 @@ public class EnemyScript : MonoBehaviour
         }
         TurnOnRigiBoadyKinematic();
         TurnOffCol();
-        KnifeScript component = knife.GetComponent<KnifeScript>();
-        component.turnOnKinfeCol();
+        knife.GetComponent<KnifeScript>().turnOnKinfeCol();
         Transform currentPlayerWorldTransform = sceneControl.GetCurrentPlayerWorldTransform();
         Vector3 position = currentPlayerWorldTransform.position;
         // The knife aims 0.1 to one side of the player's position, chosen by the sign of the
         // player's x scale.
-        float x = ((!((double)currentPlayerWorldTransform.localScale.x < 0.0)) ? (position.x - 0.1f) : (position.x + 0.1f));
+        float x = currentPlayerWorldTransform.localScale.x < 0 ? position.x + 0.1f : position.x - 0.1f;
         Vector3 endValue = new Vector3(x, position.y, position.z);
-        knife.transform.SetParent(base.transform);
+        knife.transform.SetParent(transform);
         knife.transform.localRotation = Quaternion.identity;
         Color color = knife.GetComponent<SpriteRenderer>().color;
         knife.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 1f);
@@ -510,8 +507,7 @@ public class EnemyScript : MonoBehaviour
         // bounds excludes 3, so one of three moves is picked.
         state = EnemyState.Move;
         enemyMoveSeq = DOTween.Sequence();
-        Rigidbody2D component = GetComponent<Rigidbody2D>();
-        component.isKinematic = true;
+        GetComponent<Rigidbody2D>().isKinematic = true;
         switch (UnityEngine.Random.Range(0, 3))
         {
             case 0:
@@ -612,7 +608,7 @@ public class EnemyScript : MonoBehaviour
     {
         if (!isMoveEnd)
         {
-            Quaternion localRotation = base.transform.GetComponent<RectTransform>().rotation;
+            Quaternion localRotation = GetComponent<RectTransform>().rotation;
             DOTween.To(() => localRotation.z, delegate (float x)
             {
                 GetComponent<RectTransform>().rotation = new Quaternion(localRotation.x, localRotation.y, x, localRotation.w);
@@ -623,7 +619,7 @@ public class EnemyScript : MonoBehaviour
         }
         else
         {
-            Quaternion rotation = base.transform.GetComponent<RectTransform>().rotation;
+            Quaternion rotation = GetComponent<RectTransform>().rotation;
             DOTween.To(() => rotation.z, delegate (float x)
             {
                 GetComponent<RectTransform>().rotation = new Quaternion(rotation.x, rotation.y, x, rotation.w);
@@ -646,7 +642,7 @@ public class EnemyScript : MonoBehaviour
         }
         else
         {
-            Quaternion rotation = base.transform.GetComponent<RectTransform>().rotation;
+            Quaternion rotation = GetComponent<RectTransform>().rotation;
             DOTween.To(() => rotation.z, delegate (float x)
             {
                 GetComponent<RectTransform>().rotation = new Quaternion(rotation.x, rotation.y, x, rotation.w);
@@ -662,9 +658,9 @@ public class EnemyScript : MonoBehaviour
     public void MovePoint(Vector3 movePoint, Vector3 jumpPoint1, float jumpHeight, int numJumps, Vector3 jumpEndPoint, TweenCallback callback)
     {
         Sequence sequence = DOTween.Sequence();
-        RectTransform component = GetComponent<RectTransform>();
+        RectTransform self = GetComponent<RectTransform>();
         GetComponent<Rigidbody2D>().isKinematic = true;
-        sequence.Append(component.DOAnchorPos(movePoint, 0.8f).OnStart(delegate
+        sequence.Append(self.DOAnchorPos(movePoint, 0.8f).OnStart(delegate
         {
             GetComponent<Animator>().SetBool("walk", true);
         })
@@ -672,8 +668,8 @@ public class EnemyScript : MonoBehaviour
             {
                 GetComponent<Animator>().SetBool("walk", false);
             }));
-        sequence.Append(component.DOJumpAnchorPos(jumpPoint1, CanvasBoard.footStepSize, numJumps, 0.2f * (float)numJumps));
-        sequence.Append(component.DOAnchorPos(jumpEndPoint, 0.2f));
+        sequence.Append(self.DOJumpAnchorPos(jumpPoint1, CanvasBoard.footStepSize, numJumps, 0.2f * numJumps));
+        sequence.Append(self.DOAnchorPos(jumpEndPoint, 0.2f));
         sequence.AppendCallback(delegate
         {
             TurnOnRigiBoadyKinematic();
@@ -695,15 +691,15 @@ public class EnemyScript : MonoBehaviour
         Sequence sequence = DOTween.Sequence();
         // The spin to 720° takes 0.8 s, within the 1 s jump of five footsteps, so the boss lands
         // upright. Vibration follows the haptic setting read in Awake.
-        float y = CanvasBoard.footStepSize * 5f;
-        float num = 0.8f;
-        float num2 = 1f;
+        float jumpHeight = CanvasBoard.footStepSize * 5f;
+        float spinDuration = 0.8f;
+        float jumpDuration = 1f;
         float endValue = 720f;
         DOTween.To(() => 0f, delegate (float x)
         {
             GetComponent<RectTransform>().localEulerAngles = new Vector3(0f, 0f, x);
-        }, endValue, num);
-        GetComponent<RectTransform>().DOJumpAnchorPos(point, y, 1, num2).OnComplete(delegate
+        }, endValue, spinDuration);
+        GetComponent<RectTransform>().DOJumpAnchorPos(point, jumpHeight, 1, jumpDuration).OnComplete(delegate
         {
             TurnOnRigiBoadyKinematic();
             if (state != EnemyState.BeHit)
@@ -752,14 +748,14 @@ public class EnemyScript : MonoBehaviour
                 boosRandomJumpCount = 0;
                 return;
             }
-            DotweenExtern.DOJumpAnchorPos_Extern(transform.transform.GetComponent<RectTransform>(), anchoredPosition, 10f, 1, 0.1f).SetEase(Ease.Unset).OnComplete(delegate
+            DotweenExtern.DOJumpAnchorPos_Extern(transform.GetComponent<RectTransform>(), anchoredPosition, 10f, 1, 0.1f).SetEase(Ease.Unset).OnComplete(delegate
             {
                 if (BoosHandAnimationBreak)
                 {
                     boosRandomJumpCount = 0;
                     return;
                 }
-                DotweenExtern.DOJumpAnchorPos_Extern(transform.transform.GetComponent<RectTransform>(), anchoredPosition, 10f, 1, 0.1f).SetEase(Ease.Unset).OnComplete(delegate
+                DotweenExtern.DOJumpAnchorPos_Extern(transform.GetComponent<RectTransform>(), anchoredPosition, 10f, 1, 0.1f).SetEase(Ease.Unset).OnComplete(delegate
                 {
                     if (BoosHandAnimationBreak)
                     {
@@ -767,11 +763,11 @@ public class EnemyScript : MonoBehaviour
                         return;
                     }
                     float randomJumpPosX = getRandomJumpPosX();
-                    Vector3 floorStepAnchorPos2 = new Vector3(randomJumpPosX, anchoredPosition.y, anchoredPosition.z);
+                    Vector3 nextFloorStepAnchorPos = new Vector3(randomJumpPosX, anchoredPosition.y, anchoredPosition.z);
                     float jumpHight = 3f;
                     float duration = 0.4f;
                     int jumpNum = 1;
-                    DotweenExtern.DOJumpAnchorPos_Extern(transform.GetComponent<RectTransform>(), floorStepAnchorPos2, CanvasBoard.footStepSize * jumpHight, jumpNum, duration).SetEase(Ease.InOutSine).OnComplete(delegate
+                    DotweenExtern.DOJumpAnchorPos_Extern(transform.GetComponent<RectTransform>(), nextFloorStepAnchorPos, CanvasBoard.footStepSize * jumpHight, jumpNum, duration).SetEase(Ease.InOutSine).OnComplete(delegate
                     {
                         // The chain ends when the break flag is set or the limit is reached, and
                         // both reset the count to 0. Otherwise the next round starts after
@@ -808,71 +804,71 @@ public class EnemyScript : MonoBehaviour
     /// </summary>
     private float getRandomJumpPosX()
     {
-        float num = 0f;
+        float jumpPosX = 0f;
         Vector3 anchoredPosition = GetComponent<RectTransform>().anchoredPosition;
         if (UserDataManager.Share.GamePlay.AchieveLevel <= BoosRandomJumpLevelLimit)
         {
             // The slot order per mode is L: 3,2,1,0; R: 0,1,2,3; RM: 0,2,3,1; LM: 1,2,3,0. For
             // counts above 3, L, RM and LM stay on slot 0, and R matches no slot, so the returned
             // x is 0.
-            int num2 = 0;
+            int slot = 0;
             switch (randomJumpMode)
             {
                 case RandomJumpMode.L:
                     if (boosRandomJumpCount == 0)
                     {
-                        num2 = 3;
+                        slot = 3;
                     }
                     if (boosRandomJumpCount == 1)
                     {
-                        num2 = 2;
+                        slot = 2;
                     }
                     if (boosRandomJumpCount == 2)
                     {
-                        num2 = 1;
+                        slot = 1;
                     }
                     if (boosRandomJumpCount == 3)
                     {
-                        num2 = 0;
+                        slot = 0;
                     }
                     break;
                 case RandomJumpMode.R:
-                    num2 = boosRandomJumpCount;
+                    slot = boosRandomJumpCount;
                     break;
                 case RandomJumpMode.RM:
                     if (boosRandomJumpCount == 0)
                     {
-                        num2 = 0;
+                        slot = 0;
                     }
                     if (boosRandomJumpCount == 1)
                     {
-                        num2 = 2;
+                        slot = 2;
                     }
                     if (boosRandomJumpCount == 2)
                     {
-                        num2 = 3;
+                        slot = 3;
                     }
                     if (boosRandomJumpCount == 3)
                     {
-                        num2 = 1;
+                        slot = 1;
                     }
                     break;
                 case RandomJumpMode.LM:
                     if (boosRandomJumpCount == 0)
                     {
-                        num2 = 1;
+                        slot = 1;
                     }
                     if (boosRandomJumpCount == 1)
                     {
-                        num2 = 2;
+                        slot = 2;
                     }
                     if (boosRandomJumpCount == 2)
                     {
-                        num2 = 3;
+                        slot = 3;
                     }
                     if (boosRandomJumpCount == 3)
                     {
-                        num2 = 0;
+                        slot = 0;
                     }
                     break;
             }
@@ -881,82 +877,82 @@ public class EnemyScript : MonoBehaviour
             // 600, slot 2 is 480 and slot 3 is 360. Facing right gives slot 1 at 240, slot 2 at
             // 120, and slots 0 and 3 at 70. On a screen narrower than 0.47 width to height, the
             // outer slots are 35 from the edge instead of 70.
-            switch (num2)
+            switch (slot)
             {
                 case 0:
-                    if ((double)base.transform.localScale.x < 0.0)
+                    if (transform.localScale.x < 0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                        if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                         {
-                            num = CanvasBoard.designWidth - 70f;
+                            jumpPosX = CanvasBoard.designWidth - 70f;
                             break;
                         }
-                        num = CanvasBoard.designWidth - 35f;
+                        jumpPosX = CanvasBoard.designWidth - 35f;
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                    else if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                     {
-                        num = 70f;
+                        jumpPosX = 70f;
                     }
                     else
                     {
-                        num = 35f;
+                        jumpPosX = 35f;
                     }
                     break;
                 case 1:
-                    if ((double)base.transform.localScale.x < 0.0)
+                    if (transform.localScale.x < 0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                        if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                         {
-                            num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * 0.6666667f;
+                            jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (2f / 3f);
                             break;
                         }
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * 0.6666667f;
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (2f / 3f);
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                    else if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                     {
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * 0.6666667f;
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (2f / 3f);
                     }
                     else
                     {
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * 0.6666667f;
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (2f / 3f);
                     }
                     break;
                 case 2:
-                    if ((double)base.transform.localScale.x < 0.0)
+                    if (transform.localScale.x < 0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                        if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                         {
-                            num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
+                            jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
                             break;
                         }
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x + (CanvasBoard.designWidth - sceneControl.GetCurrentLevelTopFloorHeadPos().x) * (1f / 3f);
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                    else if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                     {
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (1f / 3f);
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (1f / 3f);
                     }
                     else
                     {
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (1f / 3f);
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x * (1f / 3f);
                     }
                     break;
                 case 3:
-                    if ((double)base.transform.localScale.x < 0.0)
+                    if (transform.localScale.x < 0)
                     {
-                        if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                        if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                         {
-                            num = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
+                            jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
                             break;
                         }
-                        num = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
+                        jumpPosX = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
                     }
-                    else if ((double)((float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight) > 0.47)
+                    else if ((float)Camera.main.pixelWidth / Camera.main.pixelHeight > 0.47f)
                     {
-                        num = 70f;
+                        jumpPosX = 70f;
                     }
                     else
                     {
-                        num = 35f;
+                        jumpPosX = 35f;
                     }
                     break;
             }
@@ -965,28 +961,28 @@ public class EnemyScript : MonoBehaviour
         {
             // The boss picks from the range between the top-floor head x and its own side's edge,
             // chosen by which way it faces.
-            float num3 = 0f;
-            float num4 = 0f;
-            if ((double)base.transform.localScale.x < 0.0)
+            float minX = 0f;
+            float maxX = 0f;
+            if (transform.localScale.x < 0)
             {
-                num3 = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
-                num4 = CanvasBoard.designWidth;
+                minX = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
+                maxX = CanvasBoard.designWidth;
             }
             else
             {
-                num3 = 0f;
-                num4 = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
+                minX = 0f;
+                maxX = sceneControl.GetCurrentLevelTopFloorHeadPos().x;
             }
-            num = UnityEngine.Random.Range(num3, num4);
+            jumpPosX = UnityEngine.Random.Range(minX, maxX);
             // Re-rolls until the result differs from the current x, so the boss always moves. If
             // head x equals the other bound (for example 0 when facing right), the range collapses
             // to one value and can match the current x forever.
-            while (num == anchoredPosition.x)
+            while (jumpPosX == anchoredPosition.x)
             {
-                num = UnityEngine.Random.Range(num3, num4);
+                jumpPosX = UnityEngine.Random.Range(minX, maxX);
             }
         }
-        return num;
+        return jumpPosX;
     }
 
     private IEnumerator waitSecondToJump(Vector3 floorStepAnchorPos)
@@ -1009,17 +1005,17 @@ public class EnemyScript : MonoBehaviour
         {
             // The child at playerHitKnifeIndex (1) is detached to the enemy's parent and falls
             // freely. The enemy must have at least two children by now.
-            Rigidbody2D component = base.transform.GetChild(playerHitKnifeIndex).GetComponent<Rigidbody2D>();
-            base.transform.GetChild(playerHitKnifeIndex).transform.SetParent(base.transform.parent);
-            component.isKinematic = false;
-            component.AddForce(new Vector2(0f, -1f));
+            Rigidbody2D knifeRigid = transform.GetChild(playerHitKnifeIndex).GetComponent<Rigidbody2D>();
+            transform.GetChild(playerHitKnifeIndex).SetParent(transform.parent);
+            knifeRigid.isKinematic = false;
+            knifeRigid.AddForce(new Vector2(0f, -1f));
         }));
         sequence.AppendCallback(callback);
     }
 
     private void flipSelfLocalScale()
     {
-        base.transform.localScale = new Vector3(0f - base.transform.localScale.x, base.transform.localScale.y, base.transform.localScale.z);
+        transform.localScale = new Vector3(-transform.localScale.x, transform.localScale.y, transform.localScale.z);
     }
 
     public KnifeScript GetHandKnifeScript()
