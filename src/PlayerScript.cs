@@ -196,8 +196,8 @@ public class PlayerScript : MonoBehaviour
         Hand.GetComponent<Canvas>().sortingLayerName = "Hand";
         // Settings are read once in Awake; changes made later in the same scene do not reach this
         // object.
-        soundSwitch = (UserDataManager.Share.GamePlay.SoundsSwitchState==GamePlayData.switchState.ON?true:false);
-        hapTic = (UserDataManager.Share.GamePlay.HapticSwitchState == GamePlayData.switchState.ON ? true : false);
+        soundSwitch = UserDataManager.Share.GamePlay.SoundsSwitchState == GamePlayData.switchState.ON;
+        hapTic = UserDataManager.Share.GamePlay.HapticSwitchState == GamePlayData.switchState.ON;
         DOTween.Init();
     }
 

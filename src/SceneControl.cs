@@ -204,7 +204,7 @@ public class SceneControl : MonoBehaviour
         // same lookup is repeated in relivePlayer and UpdatePlayer.
         string playerLoadPath = GameNumericalValue.PlayerPrefabResLoadPath + UserDataManager.Share.GamePlay.PlayerSkinPrefabIndex;
         GameObject playerGo = (GameObject)Resources.Load(playerLoadPath, typeof(GameObject));
-        player = Instantiate(playerGo) as GameObject;
+        player = Instantiate(playerGo);
         playerScript = PlayerScript.GetInstance();
         createkillgetcoinpool();
 
@@ -369,7 +369,7 @@ public class SceneControl : MonoBehaviour
     {
         string playerLoadPath = GameNumericalValue.PlayerPrefabResLoadPath + UserDataManager.Share.GamePlay.PlayerSkinPrefabIndex;
         GameObject playerGo = (GameObject)Resources.Load(playerLoadPath, typeof(GameObject));
-        player = Instantiate(playerGo) as GameObject;
+        player = Instantiate(playerGo);
         player.transform.SetParent(canvasBoardScript.transform, false);
 
         // Even floors start from the right edge plus the off-screen margin, and odd floors from
@@ -404,7 +404,7 @@ public class SceneControl : MonoBehaviour
         {
             if (challengeModel == ChallengeModel.Boos)
             {
-                enemyScript.PlayBossDanceAnimation((Vector3)enemy.GetComponent<RectTransform>().anchoredPosition);
+                enemyScript.PlayBossDanceAnimation(enemy.GetComponent<RectTransform>().anchoredPosition);
             }
             if (challengeModel == ChallengeModel.Army)
             {
@@ -569,11 +569,11 @@ public class SceneControl : MonoBehaviour
         {
             string boosLoadPath = GameNumericalValue.BoosPrefabResLoadPath + GameLevelData.Share.gameLevelEnemyDataItems[chapterLevel].BoosIndex;
             GameObject boosGo = (GameObject)Resources.Load(boosLoadPath, typeof(GameObject));
-            enemy = Instantiate(boosGo) as GameObject;
+            enemy = Instantiate(boosGo);
         }
         else
         {
-            enemy = Instantiate(Enemy) as GameObject;
+            enemy = Instantiate(Enemy);
         }
         enemy.transform.SetParent(canvasBoardScript.transform, false);
         int Floor = currentFloor + 1;
@@ -770,7 +770,7 @@ public class SceneControl : MonoBehaviour
         playerKnifeScript.KnifeNotHitEvent.AddListener(playerKnifeNotKillEnemy);
         playerKnifeScript.KnifeBodyHitEnemyEvent.AddListener(playerKnifeNotKillEnemy);
         playerKnifeScript.KnifeHeadHitEnemyHeadEvent.AddListener(playerKnifeHitEnemyHeadEvent);
-        playerKnifeScript.KnifeHeadHitEnemyBoadyEvent.AddListener(playerKnifeBodyEnemyBodyEvent);
+        playerKnifeScript.KnifeHeadHitEnemyBoadyEvent.AddListener(playerKnifeHitEnemyBodyEvent);
     }
 
     void unBindPlayerKnifeEvents()
@@ -779,7 +779,7 @@ public class SceneControl : MonoBehaviour
         playerKnifeScript.KnifeNotHitEvent.RemoveListener(playerKnifeNotKillEnemy);
         playerKnifeScript.KnifeBodyHitEnemyEvent.RemoveListener(playerKnifeNotKillEnemy);
         playerKnifeScript.KnifeHeadHitEnemyHeadEvent.RemoveListener(playerKnifeHitEnemyHeadEvent);
-        playerKnifeScript.KnifeHeadHitEnemyBoadyEvent.RemoveListener(playerKnifeBodyEnemyBodyEvent);
+        playerKnifeScript.KnifeHeadHitEnemyBoadyEvent.RemoveListener(playerKnifeHitEnemyBodyEvent);
     }
 
     void playerKnifeReadyFlyEvent()
@@ -821,7 +821,7 @@ public class SceneControl : MonoBehaviour
             // For example, damage 10 with a head multiplier of 3 removes 30 health. The bar
             // fraction is the remaining health over the starting health.
             boosBloodVolume -= userWeaponDamage * HeadShootMultiple;
-            float currentVolume = (float)boosBloodVolume / (float)boosStartBloodVolume;
+            float currentVolume = boosBloodVolume / boosStartBloodVolume;
 
             uiScript.UpdateBoosBloodVolume(currentVolume, boosBloodVolume);
             enemyScript.stopHandAnimation();
@@ -877,7 +877,7 @@ public class SceneControl : MonoBehaviour
     /// A body hit resets the head-shot combo. Boss mode takes only the plain weapon damage, and
     /// army mode still kills the enemy.
     /// </summary>
-    void playerKnifeBodyEnemyBodyEvent()
+    void playerKnifeHitEnemyBodyEvent()
     {
         headShotComboNum = headShotComboInitalValue;
 
@@ -890,7 +890,7 @@ public class SceneControl : MonoBehaviour
         if (challengeModel == ChallengeModel.Boos)
         {
             boosBloodVolume -= userWeaponDamage;
-            float currentVolume = (float)boosBloodVolume / (float)boosStartBloodVolume;
+            float currentVolume = boosBloodVolume / boosStartBloodVolume;
 
             uiScript.UpdateBoosBloodVolume(currentVolume, boosBloodVolume);
 
@@ -982,7 +982,7 @@ public class SceneControl : MonoBehaviour
     {
         // Fraction of army floors cleared. For example, floor 3 of 6 gives 0.5. armyCount must not
         // be 0.
-        float currentProgress = (float)currentFloor / (float)armyCount;
+        float currentProgress = (float)currentFloor / armyCount;
         uiScript.updateLevelProgressAnimation(currentProgress);
     }
 
@@ -1176,7 +1176,7 @@ public class SceneControl : MonoBehaviour
         Destroy(player.gameObject);
         string playerLoadPath = GameNumericalValue.PlayerPrefabResLoadPath + UserDataManager.Share.GamePlay.PlayerSkinPrefabIndex;
         GameObject playerGo = (GameObject)Resources.Load(playerLoadPath, typeof(GameObject));
-        player = Instantiate(playerGo) as GameObject;
+        player = Instantiate(playerGo);
         if (player.GetComponent<Image>())
         {
             player.GetComponent<Image>().SetNativeSize();

@@ -374,7 +374,7 @@ public class UIScript : MonoBehaviour
         // "1.3k".
         if (point >= 1000)
         {
-            pointStr = ((float)point / 1000f).ToString("F1") + "k";
+            pointStr = (point / 1000f).ToString("F1") + "k";
         }
         else
         {
