@@ -366,14 +366,14 @@ public class PlayerScript : MonoBehaviour
     public void ReliveAnimation(Vector2 point, TweenCallback callback)
     {
         Sequence sq = DOTween.Sequence();
-        float itemsePos = CanvasBoard.footStepSize * 5;
+        float jumpHeight = CanvasBoard.footStepSize * 5;
         float jumpDuration = 0.3f;
         float rotationTime = 0.3f;
         // The player spins two full turns, with the direction chosen by facing; the spin callback
         // and the jump finish independently, both after 0.3 s.
         float endRotation = this.transform.localScale.x < 0 ? 720 : -720;
         DOTween.To(() => 0, x => this.GetComponent<RectTransform>().localEulerAngles = new Vector3(0, 0, x), endRotation, rotationTime).OnComplete(callback);
-        this.GetComponent<RectTransform>().DOJumpAnchorPos(point, itemsePos, 1, jumpDuration, false).OnComplete(()=> {
+        this.GetComponent<RectTransform>().DOJumpAnchorPos(point, jumpHeight, 1, jumpDuration, false).OnComplete(()=> {
             flipKnife();
             showLineAnimation();
             if (hapTic)
